@@ -100,12 +100,12 @@ namespace IniFiles
       allocmem = Marshal.AllocHGlobal(32767);
       // Read the INI file
       bytesreturned = (uint)GetPrivateProfileSection(Section, allocmem, 32767, this.path);
-      // Convert pointer to int
-      int stroffset = allocmem.ToInt32();
+      // Convert pointer to long, so that a 64-bit address is not cut
+      long stroffset = allocmem.ToInt64();
       // The returned count leaves out the final null, so this address marks the end of the last
       // entry. An empty or missing section returns 0 bytes, and the method then returns an empty
       // array.
-      int strmemaddress = stroffset + (int)bytesreturned;
+      long strmemaddress = stroffset + (long)bytesreturned;
       // Any strings?
       while (stroffset < strmemaddress) {
         int size = returnedString.Length;

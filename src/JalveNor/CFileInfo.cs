@@ -79,7 +79,7 @@ namespace JalveNor {
 			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
 				if (!CustomDest) {
 					EDestination dest = UpdaterUtils.StringToDest(xa.Value.ToString());
-					if (dest == EDestination.Invalid) {
+					if (dest == EDestination.Undefined) {
 						ErrorMsg = "Invalid destination folder in field 'Dest'";
 						return false;
 					}
