@@ -57,6 +57,7 @@ namespace JalveNor {
 
 		public void CopyFrom(CConfiguration source) {
 			Experimental = source.Experimental;
+			Private = source.Private;
 			UseEUServer = source.UseEUServer;
             UseWorldServer = source.UseWorldServer;
         }

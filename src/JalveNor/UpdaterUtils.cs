@@ -201,6 +201,10 @@ namespace JalveNor
                 case EDestination.ProgramData:
                     folder = ProgDataFolder;
                     return !string.IsNullOrEmpty(folder);
+
+                case EDestination.Temp:
+                    folder = AddSep(Path.GetTempPath());
+                    return !string.IsNullOrEmpty(folder);
             }
             return false;
         }

@@ -32,5 +32,21 @@ namespace AlviTra.Tests
             File.WriteAllText(path, text);
             return path;
         }
+
+        /// <summary>Gives P3D v5 the folder HOME/name through its registry key, as its installer does.</summary>
+        protected static string InstallP3D5(string name)
+        {
+            string folder = Path.Combine(Home, name);
+            Directory.CreateDirectory(folder);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Lockheed Martin\Prepar3d v5"))
+                key.SetValue("AppPath", folder);
+            return folder;
+        }
+
+        /// <summary>The update server stand-in: a folder below HOME, reached through a file:// URL.</summary>
+        protected static string Server
+        {
+            get { return new Uri(Path.Combine(Home, "server") + "/").AbsoluteUri; }
+        }
     }
 }
