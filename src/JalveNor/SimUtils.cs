@@ -605,7 +605,7 @@ namespace JalveNor
                 AddToLog("Before retrieving X-Plane 10 version");
                 foreach (string s in XP10Path)
                 {
-                    string text = Path.Combine(s, @"x-plane.exe");
+                    string text = Path.Combine(s, @"X-Plane.exe");
                     if (File.Exists(text))
                     {
                         try
@@ -630,7 +630,7 @@ namespace JalveNor
                 AddToLog("Before retrieving X-Plane 11 version");
                 foreach (string s in XP11Path)
                 {
-                    string text = Path.Combine(s, @"x-plane.exe");
+                    string text = Path.Combine(s, @"X-Plane.exe");
                     if (File.Exists(text))
                     {
                         try
