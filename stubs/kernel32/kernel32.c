@@ -41,6 +41,31 @@ static int same_name(const char *buf, long start, long end, const char *name)
     return (long)strlen(name) == end - start && strncasecmp(buf + start, name, end - start) == 0;
 }
 
+/* Gives the trimmed bounds of the line at *pos, and moves *pos to the next line. */
+static void next_line(const Scan *s, long *pos, long *start, long *end)
+{
+    char *nl = memchr(s->buf + *pos, '\n', s->len - *pos);
+    *start = *pos;
+    *end = nl ? nl - s->buf : s->len;
+    *pos = nl ? *end + 1 : s->len;
+    trim(s->buf, start, end);
+}
+
+/* Splits a trimmed "key=value" line (not a comment) at its '=', trimming the key's end and the
+   value's start; 0 for any other line. */
+static int split(const char *buf, long start, long end, long *key_end, long *value_start)
+{
+    const char *eq = start < end && buf[start] != ';' ? memchr(buf + start, '=', end - start) : NULL;
+    long key_start = start, value_end = end;
+    if (!eq)
+        return 0;
+    *key_end = eq - buf;
+    *value_start = *key_end + 1;
+    trim(buf, &key_start, key_end);
+    trim(buf, value_start, &value_end);
+    return 1;
+}
+
 /* Reads the file and finds the first section named 'section' and, if 'key' is given, its key. */
 static void scan(const char *path, const char *section, const char *key, Scan *s)
 {
@@ -63,12 +88,9 @@ static void scan(const char *path, const char *section, const char *key, Scan *s
     fclose(f);
 
     while (pos < s->len) {
-        long start = pos, end, next, eq;
-        char *nl = memchr(s->buf + pos, '\n', s->len - pos);
-        end = nl ? nl - s->buf : s->len;
-        next = nl ? end + 1 : s->len;
-        pos = next;
-        trim(s->buf, &start, &end);
+        long start, end, next, key_end, value_start;
+        next_line(s, &pos, &start, &end);
+        next = pos;
         if (start < end && s->buf[start] == '[') {
             long name_start = start + 1, name_end = end;
             if (in_section)
@@ -86,20 +108,11 @@ static void scan(const char *path, const char *section, const char *key, Scan *s
         if (!in_section || start == end)
             continue;
         s->insert_at = next;
-        if (s->buf[start] == ';' || !key || s->key_start >= 0)
-            continue;
-        for (eq = start; eq < end && s->buf[eq] != '='; eq++)
-            ;
-        if (eq < end) {
-            long key_end = eq, value_start = eq + 1, value_end = end;
-            trim(s->buf, &start, &key_end);
-            trim(s->buf, &value_start, &value_end);
-            if (same_name(s->buf, start, key_end, key)) {
-                s->key_start = start;
-                s->key_end = end;
-                s->value_start = value_start;
-                s->value_end = value_end;
-            }
+        if (key && s->key_start < 0 && split(s->buf, start, end, &key_end, &value_start)
+            && same_name(s->buf, start, key_end, key)) {
+            s->key_start = start;
+            s->key_end = s->value_end = end;
+            s->value_start = value_start;
         }
     }
 }
@@ -157,18 +170,10 @@ long GetPrivateProfileSection(const char *section, char *ret, unsigned int size,
         return 0;
     scan(path, section, NULL, &s);
     for (pos = s.section_start; s.found_section && pos < s.insert_at;) {
-        long start = pos, end, key_end, value_start, need;
-        char *nl = memchr(s.buf + pos, '\n', s.len - pos), *eq;
-        end = nl ? nl - s.buf : s.len;
-        pos = nl ? end + 1 : s.len;
-        trim(s.buf, &start, &end);
-        eq = start < end && s.buf[start] != ';' ? memchr(s.buf + start, '=', end - start) : NULL;
-        if (!eq)
+        long start, end, key_end, value_start, need;
+        next_line(&s, &pos, &start, &end);
+        if (!split(s.buf, start, end, &key_end, &value_start))
             continue;
-        key_end = eq - s.buf;
-        value_start = key_end + 1;
-        trim(s.buf, &start, &key_end);
-        trim(s.buf, &value_start, &end);
         need = (key_end - start) + 1 + (end - value_start) + 1;
         if (used + need + 1 > (long)size) {
             /* too small: cut, as Windows does */
