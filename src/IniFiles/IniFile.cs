@@ -98,28 +98,31 @@ namespace IniFiles
       uint bytesreturned = 0;
       // Allocate 32KB of memory
       allocmem = Marshal.AllocHGlobal(32767);
-      // Read the INI file
-      bytesreturned = (uint)GetPrivateProfileSection(Section, allocmem, 32767, this.path);
-      // Convert pointer to long, so that a 64-bit address is not cut
-      long stroffset = allocmem.ToInt64();
-      // The returned count leaves out the final null, so this address marks the end of the last
-      // entry. An empty or missing section returns 0 bytes, and the method then returns an empty
-      // array.
-      long strmemaddress = stroffset + (long)bytesreturned;
-      // Any strings?
-      while (stroffset < strmemaddress) {
-        int size = returnedString.Length;
-        Array.Resize(ref returnedString, size + 1);
-        //Convert memory to string
-        String result = Marshal.PtrToStringAnsi(new IntPtr(stroffset));
-        // Write the string into our array
-        returnedString[size] = result;
-        // Move forward to the next string
-        stroffset += result.Length + 1;
+      try {
+        // Read the INI file
+        bytesreturned = (uint)GetPrivateProfileSection(Section, allocmem, 32767, this.path);
+        // Convert pointer to long, so that a 64-bit address is not cut
+        long stroffset = allocmem.ToInt64();
+        // The returned count leaves out the final null, so this address marks the end of the last
+        // entry. An empty or missing section returns 0 bytes, and the method then returns an empty
+        // array.
+        long strmemaddress = stroffset + (long)bytesreturned;
+        // Any strings?
+        while (stroffset < strmemaddress) {
+          int size = returnedString.Length;
+          Array.Resize(ref returnedString, size + 1);
+          //Convert memory to string
+          String result = Marshal.PtrToStringAnsi(new IntPtr(stroffset));
+          // Write the string into our array
+          returnedString[size] = result;
+          // Move forward to the next string
+          stroffset += result.Length + 1;
+        }
+      } finally {
+        // PtrToStringAnsi has already copied every entry into managed strings, so the buffer can be
+        // freed here, also when reading fails.
+        Marshal.FreeHGlobal(allocmem);
       }
-      // PtrToStringAnsi has already copied every entry into managed strings, so the buffer can be
-      // freed here.
-      Marshal.FreeHGlobal(allocmem);
       allocmem = IntPtr.Zero;
       return returnedString;
     }

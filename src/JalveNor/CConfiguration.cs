@@ -26,7 +26,8 @@ namespace JalveNor {
 
 		public bool SaveConfig() {
 			try {
-				// write config file
+				// write config file, with its folder on the first run
+				Directory.CreateDirectory(Path.GetDirectoryName(GetFileName()));
 				using (StreamWriter sw = new StreamWriter(GetFileName())) {
 					XmlSerializer xs = new XmlSerializer(typeof(CConfiguration));
 					xs.Serialize(sw, this);

@@ -29,7 +29,7 @@ namespace JalveNor
 
             ProcessStartInfo psi = new ProcessStartInfo();
             psi.CreateNoWindow = false;
-            psi.UseShellExecute = false;
+            psi.UseShellExecute = true;
             psi.FileName = Path.Combine(Folders);
             psi.WindowStyle = ProcessWindowStyle.Normal;
             psi.Arguments = Param;

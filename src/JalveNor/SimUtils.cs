@@ -179,8 +179,10 @@ namespace JalveNor
             P3D5Avail = false;
             XP10Avail = false;
             XP11Avail = false;
+            XP10Version.Clear();
+            XP11Version.Clear();
 
-            MSFSPath = "";
+            MSFSAvail = false;
 
             RegistryKey key;
             FileVersionInfo fileVersion;
@@ -768,6 +770,11 @@ namespace JalveNor
                         folder = myAddonFolder;
                     }
                 }
+                else
+                {
+                    ErrorText = $"{xmlPath} has no valid add-on component!";
+                    return false;
+                }
             }
             catch (Exception)
             {
@@ -796,7 +803,7 @@ namespace JalveNor
                 string packageHeader = $"Package.{n}";
                 string title = a.GetStringValue(packageHeader, "TITLE", "");
                 string key = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
-                if (!string.IsNullOrEmpty(key) && key == addonName)        // match found
+                if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
                     folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                     if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
@@ -919,6 +926,11 @@ namespace JalveNor
                         folder = myAddonFolder;
                     }
                 }
+                else
+                {
+                    ErrorText = $"{xmlPath} has no valid add-on component!";
+                    return false;
+                }
             }
             catch (Exception)
             {
@@ -947,7 +959,7 @@ namespace JalveNor
                 string packageHeader = $"Package.{n}";
                 string title = a.GetStringValue(packageHeader, "TITLE", "");
                 string key = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
-                if (!string.IsNullOrEmpty(key) && key == addonName)        // match found
+                if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
                     folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                     if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
@@ -1241,9 +1253,9 @@ namespace JalveNor
 
             content = content.Remove(0, n);
             n = content.IndexOf('\n');
-            if (n != -1) content = content.Substring(0, n - 1);
+            if (n != -1) content = content.Substring(0, n);
 
-            return content;
+            return content.TrimEnd('\r', '"');
         }
 
         #endregion

@@ -222,9 +222,9 @@ namespace JalveNor
                         str = Path.Combine(SimUtils.MSFSPath, "Community", addonFolder);
                         return str;
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        return "<" + str + ">" + Environment.NewLine + ex.ToString();
+                        return "";
                     }
                 case EPlatform.P3D5:
                     return string.IsNullOrEmpty(addonFolder)? SimUtils.P3D5Path : addonFolder;
@@ -392,7 +392,7 @@ namespace JalveNor
 
         static public string GetTempFolder()
         {
-            return Path.Combine(Path.GetTempPath(), Path.GetTempFileName());
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         }
     }
 }

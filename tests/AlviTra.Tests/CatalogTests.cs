@@ -133,6 +133,11 @@ namespace AlviTra.Tests
             Assert.True(UpdaterUtils.GetDestFolder(EDestination.SimMain, EPlatform.XP11, "", 0, 1, out folder));
             Assert.Equal(Path.Combine(Home, "XP11b") + "/", folder);
             Assert.True(UpdaterUtils.IsXP(EPlatform.XP11) && !UpdaterUtils.IsP3DorFSX(EPlatform.XP11));
+
+            // the caller creates the temp folder itself
+            string temp = UpdaterUtils.GetTempFolder();
+            Directory.CreateDirectory(temp);
+            Directory.Delete(temp);
         }
     }
 }

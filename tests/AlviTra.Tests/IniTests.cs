@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using AircraftCfgLib;
 using IniFiles;
@@ -96,6 +97,35 @@ namespace AlviTra.Tests
             Assert.True(SimUtils.GetP3D5AddonFolder("MyPlane", out folder));
             Assert.Equal(addon, folder);
             Assert.False(SimUtils.GetP3D5AddonFolder("Missing", out folder));
+        }
+
+        [Theory]
+        [InlineData(4)]
+        [InlineData(5)]
+        public void AddonIsFoundByItsTitleInTheMachineAddonsCfg(int version)
+        {
+            // Mono's CommonApplicationData is a system folder outside HOME
+            string common = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lockheed Martin", "Prepar3D v" + version);
+            string addon = Path.Combine(Home, "Addons", "Plane Folder");
+            string folder = "";
+            Func<bool> lookup = () => version == 4 ? SimUtils.GetP3D4AddonFolder("MyPlane", out folder) : SimUtils.GetP3D5AddonFolder("MyPlane", out folder);
+            Directory.CreateDirectory(common);
+            try
+            {
+                File.WriteAllText(Path.Combine(common, "add-ons.cfg"), "[Package.0]\r\nPATH=" + addon + "\r\nTITLE=MyPlane\r\n");
+                string xml = Write("Addons/Plane Folder/add-on.xml", "<?xml version=\"1.0\"?>\r\n<SimBase.Document Type=\"AddOnXml\">" +
+                    "<AddOn.Component><Category>Texture</Category><Path>Texture</Path></AddOn.Component></SimBase.Document>");
+                Assert.False(lookup());
+                Assert.Equal(xml + " has no valid add-on component!", SimUtils.ErrorText);
+
+                File.WriteAllText(xml, File.ReadAllText(xml).Replace("Texture</Category>", "SimObjects</Category>"));
+                Assert.True(lookup());
+                Assert.Equal(addon, folder);
+            }
+            finally
+            {
+                Directory.Delete(common, true);
+            }
         }
     }
 }

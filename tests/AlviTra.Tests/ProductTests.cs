@@ -18,7 +18,6 @@ namespace AlviTra.Tests
         [Fact]
         public void MissingSettingsFileIsCreatedWithDefaults()
         {
-            Directory.CreateDirectory(Path.Combine(Home, "Telrebex", "AlviTra"));
             CConfiguration config = new CConfiguration { Experimental = true, UseEUServer = false };
             Assert.True(config.LoadConfig());
             Assert.True(File.Exists(Path.Combine(Home, "Telrebex", "AlviTra", "AlviTra.cfg")));

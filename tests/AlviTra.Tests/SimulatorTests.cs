@@ -43,6 +43,13 @@ namespace AlviTra.Tests
                 Assert.False(SimUtils.IsPlatformAvailable(other));
                 Assert.False(UpdaterUtils.PlatFormPath(other, 0, 0, out path));
             }
+
+            // UserCfg.opt with Windows line ends
+            Write(".local/share/Packages/Microsoft.FlightSimulator_8wekyb3d8bbwe/LocalCache/UserCfg.opt",
+                "Version 1\r\nInstalledPackagesPath \"" + msfs + "\"\r\nGraphics {\r\n}\r\n");
+            SimUtils.GetFSPaths();
+            Assert.True(UpdaterUtils.PlatFormPath(EPlatform.MSFS, 0, 0, out path));
+            Assert.Equal(msfs, path);
             Assert.Contains("After trimming paths", File.ReadAllText(Path.Combine(Home, "Telrebex", "AlviTra", "Logs", "AlviTra_App_Log.txt")));
         }
     }

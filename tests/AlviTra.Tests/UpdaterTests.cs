@@ -122,7 +122,8 @@ namespace AlviTra.Tests
             catch (CryptographicException) { }
 
             string plain = Write("plain.txt", "aircraft.cfg contents");
-            string crypt = Path.Combine(Home, "crypt.bin"), back = Path.Combine(Home, "back.txt");
+            // both output files are there already, longer than what is written into them
+            string crypt = Write("crypt.bin", new string('c', 100)), back = Write("back.txt", new string('b', 100));
             TextCrypt.Encrypt(plain, crypt, "secret");
             TextCrypt.Decrypt(crypt, back, "secret");
             Assert.Equal("aircraft.cfg contents", File.ReadAllText(back));
