@@ -27,8 +27,9 @@ namespace JalveNor {
 		public bool SaveConfig() {
 			try {
 				// write config file, with its folder on the first run
-				Directory.CreateDirectory(Path.GetDirectoryName(GetFileName()));
-				using (StreamWriter sw = new StreamWriter(GetFileName())) {
+				string filename = GetFileName();
+				Directory.CreateDirectory(Path.GetDirectoryName(filename));
+				using (StreamWriter sw = new StreamWriter(filename)) {
 					XmlSerializer xs = new XmlSerializer(typeof(CConfiguration));
 					xs.Serialize(sw, this);
 				}    

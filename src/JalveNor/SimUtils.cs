@@ -802,7 +802,6 @@ namespace JalveNor
             {
                 string packageHeader = $"Package.{n}";
                 string title = a.GetStringValue(packageHeader, "TITLE", "");
-                string key = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                 if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
                     folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
@@ -958,7 +957,6 @@ namespace JalveNor
             {
                 string packageHeader = $"Package.{n}";
                 string title = a.GetStringValue(packageHeader, "TITLE", "");
-                string key = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                 if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
                     folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
