@@ -99,8 +99,6 @@ namespace JalveNor
         {
             //common folders
             //---------------
-            char asrel = System.IO.Path.DirectorySeparatorChar;
-            asrel.ToString();
             string DocsFolder = AddSep(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
             string RoamingFolder = AddSep(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
             string LocalFolder = AddSep(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
@@ -216,11 +214,9 @@ namespace JalveNor
             switch (platform)
             {
                 case EPlatform.MSFS:
-                    string str = "";
                     try
                     {
-                        str = Path.Combine(SimUtils.MSFSPath, "Community", addonFolder);
-                        return str;
+                        return Path.Combine(SimUtils.MSFSPath, "Community", addonFolder);
                     }
                     catch (Exception)
                     {
@@ -254,8 +250,7 @@ namespace JalveNor
         //--------------------------------------------
         static private string AddSep(string path)
         {
-            char asrel = Path.DirectorySeparatorChar;
-            string sep = asrel.ToString();
+            string sep = Path.DirectorySeparatorChar.ToString();
 
             if (path.EndsWith(sep))
                 return path;
