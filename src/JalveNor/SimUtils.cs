@@ -366,8 +366,7 @@ namespace JalveNor
                     {
                         while (!sr.EndOfStream)
                         {
-                            string xplane = "";
-                            xplane = sr.ReadLine();
+                            string xplane = sr.ReadLine();
 
                             // remove last slash
                             xplane = xplane.Trim();
@@ -494,12 +493,12 @@ namespace JalveNor
             if (P3D5Avail)
             {
                 AddToLog("Before retrieving P3Dv5 version");
-                string text = Path.Combine(P3D5Path, @"Prepar3D.exe");
-                if (File.Exists(text))
+                string path = Path.Combine(P3D5Path, @"Prepar3D.exe");
+                if (File.Exists(path))
                 {
                     try
                     {
-                        fileVersion = FileVersionInfo.GetVersionInfo(text);
+                        fileVersion = FileVersionInfo.GetVersionInfo(path);
                         P3D5Version = fileVersion.FileVersion.ToString();
                         AddToLog("P3Dv5 version retrieved");
                     }
@@ -516,12 +515,12 @@ namespace JalveNor
             if (P3D4Avail)
             {
                 AddToLog("Before retrieving P3Dv4 version");
-                string text = Path.Combine(P3D4Path, @"Prepar3D.exe");
-                if (File.Exists(text))
+                string path = Path.Combine(P3D4Path, @"Prepar3D.exe");
+                if (File.Exists(path))
                 {
                     try
                     {
-                        fileVersion = FileVersionInfo.GetVersionInfo(text);
+                        fileVersion = FileVersionInfo.GetVersionInfo(path);
                         P3D4Version = fileVersion.FileVersion.ToString();
                         AddToLog("P3Dv4 version retrieved");
                     }
@@ -538,12 +537,12 @@ namespace JalveNor
             if (P3D3Avail)
             {
                 AddToLog("Before retrieving P3Dv3 version");
-                string text = Path.Combine(P3D3Path, @"Prepar3D.exe");
-                if (File.Exists(text))
+                string path = Path.Combine(P3D3Path, @"Prepar3D.exe");
+                if (File.Exists(path))
                 {
                     try
                     {
-                        fileVersion = FileVersionInfo.GetVersionInfo(text);
+                        fileVersion = FileVersionInfo.GetVersionInfo(path);
                         P3D3Version = fileVersion.FileVersion.ToString();
                         AddToLog("P3Dv3 version retrieved");
                     }
@@ -583,12 +582,12 @@ namespace JalveNor
             if (FSXAvail)
             {
                 AddToLog("Before retrieving FSX version");
-                string text = Path.Combine(FSXPath, @"FSX.exe");
-                if (File.Exists(text))
+                string path = Path.Combine(FSXPath, @"FSX.exe");
+                if (File.Exists(path))
                 {
                     try
                     {
-                        fileVersion = FileVersionInfo.GetVersionInfo(text);
+                        fileVersion = FileVersionInfo.GetVersionInfo(path);
                         FSXVersion = fileVersion.FileVersion.ToString();
                         AddToLog("FSX version retrieved");
                     }
@@ -607,12 +606,12 @@ namespace JalveNor
                 AddToLog("Before retrieving X-Plane 10 version");
                 foreach (string s in XP10Path)
                 {
-                    string text = Path.Combine(s, @"X-Plane.exe");
-                    if (File.Exists(text))
+                    string path = Path.Combine(s, @"X-Plane.exe");
+                    if (File.Exists(path))
                     {
                         try
                         {
-                            fileVersion = FileVersionInfo.GetVersionInfo(text);
+                            fileVersion = FileVersionInfo.GetVersionInfo(path);
                             XP10Version.Add(fileVersion.FileVersion.ToString());
                             AddToLog("X-Plane 10 version retrieved");
                         }
@@ -632,12 +631,12 @@ namespace JalveNor
                 AddToLog("Before retrieving X-Plane 11 version");
                 foreach (string s in XP11Path)
                 {
-                    string text = Path.Combine(s, @"X-Plane.exe");
-                    if (File.Exists(text))
+                    string path = Path.Combine(s, @"X-Plane.exe");
+                    if (File.Exists(path))
                     {
                         try
                         {
-                            fileVersion = FileVersionInfo.GetVersionInfo(text);
+                            fileVersion = FileVersionInfo.GetVersionInfo(path);
                             XP11Version.Add(fileVersion.FileVersion.ToString());
                             AddToLog("X-Plane 11 version retrieved");
                             continue;
@@ -797,14 +796,14 @@ namespace JalveNor
             string cfg = Path.Combine(cd, @"Lockheed Martin\Prepar3D v4", "add-ons.cfg");
             string folder = "";
 
-            IniFiles.IniFile a = new IniFiles.IniFile(cfg);
+            IniFiles.IniFile ini = new IniFiles.IniFile(cfg);
             for (int n = 0; n < 100; n++)
             {
                 string packageHeader = $"Package.{n}";
-                string title = a.GetStringValue(packageHeader, "TITLE", "");
+                string title = ini.GetStringValue(packageHeader, "TITLE", "");
                 if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
-                    folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
+                    folder = ini.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                     if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
                     {
                         break;
@@ -817,12 +816,12 @@ namespace JalveNor
             // look for folder in user local config
             cd = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             cfg = Path.Combine(cd, $@"Lockheed Martin\Prepar3D v4", "add-ons.cfg");
-            a = new IniFiles.IniFile(cfg);
+            ini = new IniFiles.IniFile(cfg);
 
             for (int n = 0; n < 100; n++)
             {
                 string packageHeader = $"Package.{n}";
-                string path = a.GetStringValue(packageHeader, "PATH", "");
+                string path = ini.GetStringValue(packageHeader, "PATH", "");
                 if (!string.IsNullOrEmpty(path) && path.Contains(addonName))
                 {
                     folder = path;
@@ -952,14 +951,14 @@ namespace JalveNor
             string cfg = Path.Combine(cd, @"Lockheed Martin\Prepar3D v5", "add-ons.cfg");
             string folder = "";
 
-            IniFiles.IniFile a = new IniFiles.IniFile(cfg);
+            IniFiles.IniFile ini = new IniFiles.IniFile(cfg);
             for (int n = 0; n < 100; n++)
             {
                 string packageHeader = $"Package.{n}";
-                string title = a.GetStringValue(packageHeader, "TITLE", "");
+                string title = ini.GetStringValue(packageHeader, "TITLE", "");
                 if (!string.IsNullOrEmpty(title) && title == addonName)    // match found
                 {
-                    folder = a.GetStringValue(packageHeader, "PATH", "");  // find folder by name
+                    folder = ini.GetStringValue(packageHeader, "PATH", "");  // find folder by name
                     if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
                     {
                         break;
@@ -972,12 +971,12 @@ namespace JalveNor
             // look for folder in user local config
             cd = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             cfg = Path.Combine(cd, $@"Lockheed Martin\Prepar3D v5", "add-ons.cfg");
-            a = new IniFiles.IniFile(cfg);
+            ini = new IniFiles.IniFile(cfg);
 
             for (int n = 0; n < 100; n++)
             {
                 string packageHeader = $"Package.{n}";
-                string path = a.GetStringValue(packageHeader, "PATH", "");
+                string path = ini.GetStringValue(packageHeader, "PATH", "");
                 if (!string.IsNullOrEmpty(path) && path.Contains(addonName))
                 {
                     folder = path;
@@ -1028,10 +1027,7 @@ namespace JalveNor
                 catch (Exception) { return ""; }
             }
 
-            string newLog = "AlviTra_App_Log.txt";
-            logFolder = Path.Combine(logFolder, newLog);
-
-            return logFolder;
+            return Path.Combine(logFolder, "AlviTra_App_Log.txt");
         }
 
         #endregion
@@ -1148,18 +1144,18 @@ namespace JalveNor
                     string steamAppsFolder = Path.Combine(path, @"steamapps", @"common");
                     if (Directory.Exists(steamAppsFolder))
                     {
-                        string fsFolder = Path.Combine(steamAppsFolder, @"Microsoft Flight Simulator", @"FlightSimulator.exe");
-                        if (File.Exists(fsFolder))
+                        string fsExe = Path.Combine(steamAppsFolder, @"Microsoft Flight Simulator", @"FlightSimulator.exe");
+                        if (File.Exists(fsExe))
                         {
-                            msfsVersion = FileVersionInfo.GetVersionInfo(fsFolder).FileVersion.ToString();
+                            msfsVersion = FileVersionInfo.GetVersionInfo(fsExe).FileVersion.ToString();
                             break;
                         }
                         else
                         {
-                            fsFolder = Path.Combine(steamAppsFolder, @"Chucky", @"FlightSimulator.exe");
-                            if (File.Exists(fsFolder))
+                            fsExe = Path.Combine(steamAppsFolder, @"Chucky", @"FlightSimulator.exe");
+                            if (File.Exists(fsExe))
                             {
-                                msfsVersion = FileVersionInfo.GetVersionInfo(fsFolder).FileVersion.ToString();
+                                msfsVersion = FileVersionInfo.GetVersionInfo(fsExe).FileVersion.ToString();
                                 msfsVersion = msfsVersion.Replace(',', '.');
                                 break;
                             }
