@@ -55,20 +55,20 @@ namespace JalveNor {
 			// parse file entry
 			XmlAttribute xa = null;
 			xa = elem.Attributes["Action"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				Action = StringToAction(xa.Value.ToString());
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				Action = StringToAction(xa.Value);
 			} else {
 				Action = EFileAction.Add;
 			}
 			xa = elem.Attributes["CustomDest"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				CustomDest = (xa.Value.ToString() == "1");
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				CustomDest = (xa.Value == "1");
 			} else {
 				CustomDest = false;
 			}
 			xa = elem.Attributes["Source"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				Source = xa.Value.ToString();
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				Source = xa.Value;
 			} else if (CustomDest) {
 				Source = "";
 			} else {
@@ -76,9 +76,9 @@ namespace JalveNor {
 				return false;
 			}
 			xa = elem.Attributes["Dest"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
 				if (!CustomDest) {
-					EDestination dest = UpdaterUtils.StringToDest(xa.Value.ToString());
+					EDestination dest = UpdaterUtils.StringToDest(xa.Value);
 					if (dest == EDestination.Undefined) {
 						ErrorMsg = "Invalid destination folder in field 'Dest'";
 						return false;
@@ -91,7 +91,7 @@ namespace JalveNor {
 					}
 					Dest = destFolder;
 				} else {
-					string destFolder = xa.Value.ToString();
+					string destFolder = xa.Value;
 					bool checkFolder = (Action == EFileAction.Remove || Action == EFileAction.Execute);
 					if (!File.Exists(destFolder) && checkFolder) {
 						ErrorMsg = String.Format("Custom file '{0}' not available on this PC!", destFolder);
@@ -104,21 +104,21 @@ namespace JalveNor {
 				return false;
 			}
 			xa = elem.Attributes["Obsolete"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				Obsolete = (xa.Value.ToString() != "0");
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				Obsolete = (xa.Value != "0");
 			} else {
 				Obsolete = false;
 			}
 			xa = elem.Attributes["ActionParams"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				ActionParams = xa.Value.ToString();
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				ActionParams = xa.Value;
 			} else {
 				ActionParams = "";
 			}
             xa = elem.Attributes["WaitCompletion"];
-            if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
+            if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
                 int wait;
-                if (int.TryParse(xa.Value.ToString(), out wait)) {
+                if (int.TryParse(xa.Value, out wait)) {
                     WaitCompletion = wait;
                 } else {
                     WaitCompletion = 0;
@@ -127,9 +127,9 @@ namespace JalveNor {
                 WaitCompletion = 0;
             }
 			xa = elem.Attributes["CancelOnFail"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
                 int cancel;
-                if (int.TryParse(xa.Value.ToString(), out cancel)) {
+                if (int.TryParse(xa.Value, out cancel)) {
                     CancelOnFail = cancel != 0;
                 } else {
                     CancelOnFail = false;

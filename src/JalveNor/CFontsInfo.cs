@@ -21,15 +21,15 @@ namespace JalveNor {
 			// parse file entry
 			XmlAttribute xa = null;
 			xa = elem.Attributes["Source"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				Source = xa.Value.ToString();
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				Source = xa.Value;
 			} else {
 				ErrorMsg = "Missing or empty mandatory field 'Source'";
 				return false;
 			}
 			xa = elem.Attributes["Action"];
-			if (xa != null && !String.IsNullOrEmpty(xa.Value.ToString())) {
-				Action = StringToAction(xa.Value.ToString());
+			if (xa != null && !String.IsNullOrEmpty(xa.Value)) {
+				Action = StringToAction(xa.Value);
 			} else {
 				Action = EFontsAction.Add;
 			}

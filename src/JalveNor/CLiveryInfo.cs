@@ -22,7 +22,7 @@ namespace JalveNor {
 			if (xa == null) {
 				Path = "";
 			} else {
-				Path = xa.Value.ToString();
+				Path = xa.Value;
 			}
 			return true;
 		}

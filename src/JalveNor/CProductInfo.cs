@@ -106,18 +106,18 @@ namespace JalveNor
                         AUID = attrib.Value;
                     attrib = iSection.Attributes["UseAddonXML"];
                     // Only "1" turns the add-on mode on. Any other non-empty value turns it off.
-                    if (attrib != null && !String.IsNullOrEmpty(attrib.Value.ToString()))
-                        useAddon = ((attrib.Value.ToString() == "1"));
+                    if (attrib != null && !String.IsNullOrEmpty(attrib.Value))
+                        useAddon = ((attrib.Value == "1"));
                     attrib = iSection.Attributes["AddonName"];
-                    if (attrib != null && !String.IsNullOrEmpty(attrib.Value.ToString()))
-                        addonname = attrib.Value.ToString();
+                    if (attrib != null && !String.IsNullOrEmpty(attrib.Value))
+                        addonname = attrib.Value;
                 }
                 // Iterate over the children of each section to find info on the current version
                 foreach (XmlNode iProductData in iSection.ChildNodes) {
                     // The <Version ...> part
                     if ((iProductData.NodeType == XmlNodeType.Element) && (iProductData.Name == "Version")) {
                         attrib = iProductData.Attributes["Installed"];
-                        if ((attrib == null) || !Version.TryParse(attrib.Value.ToString(), out m_CurrentVersion)) {
+                        if ((attrib == null) || !Version.TryParse(attrib.Value, out m_CurrentVersion)) {
                             this.ErrorText = String.Format("Product Document '{0}': Missing or invalid current version!", this.Filename);
                             return false;
                         }

@@ -85,7 +85,7 @@ namespace JalveNor
                     return false;
                 }
                 Version Ver = new Version();
-                if (!Version.TryParse(Att.Value.ToString(), out Ver))
+                if (!Version.TryParse(Att.Value, out Ver))
                 {
                     ErrorText = ("AlviTra version file: Version information invalid!");
                     return false;
@@ -131,7 +131,7 @@ namespace JalveNor
                     return false;
                 }
                 Version Ver = new Version();
-                if (!Version.TryParse(Att.Value.ToString(), out Ver))
+                if (!Version.TryParse(Att.Value, out Ver))
                 {
                     ErrorText = ("AlviTra version info: Version information invalid. Please contact Telrebex support!");
                     return false;

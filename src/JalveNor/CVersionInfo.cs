@@ -64,7 +64,7 @@ namespace JalveNor
             //------------
             XmlAttribute Att = null;
             Att = elem.Attributes["Release"];
-            if (Att == null || !Version.TryParse(Att.Value.ToString(), out m_Release))
+            if (Att == null || !Version.TryParse(Att.Value, out m_Release))
             {
                 ErrorMsg = "Invalid data in field 'Release'";
                 return false;
@@ -74,31 +74,31 @@ namespace JalveNor
             if (Att == null)
                 Obsolete = false;
             else
-                Obsolete = Att.Value.ToString() == "1";
+                Obsolete = Att.Value == "1";
 
             Att = elem.Attributes["Experimental"];
             if (Att == null)
                 Experimental = false;
             else
-                Experimental = Att.Value.ToString() == "1";
+                Experimental = Att.Value == "1";
 
             Att = elem.Attributes["Private"];
             if (Att == null)
                 Private = false;
             else
-                Private = Att.Value.ToString() == "1";
+                Private = Att.Value == "1";
 
             Att = elem.Attributes["NewInstaller"];
             if (Att == null)
                 NewInstaller = false;
             else
-                NewInstaller = Att.Value.ToString() == "1";
+                NewInstaller = Att.Value == "1";
 
             Att = elem.Attributes["RequireReboot"];
             if (Att == null)
                 RequireReboot = false;
             else
-                RequireReboot = Att.Value.ToString() == "1";
+                RequireReboot = Att.Value == "1";
 
             Att = elem.Attributes["MinVersion"];
             if (Att == null)
@@ -113,13 +113,13 @@ namespace JalveNor
                 if (Child.NodeType == XmlNodeType.Element && Child.Name == "Description")
                 {
                     Att = Child.Attributes["Text"];
-                    if (Att != null && !string.IsNullOrEmpty(Att.Value.ToString()))
-                        DescText = Att.Value.ToString();
+                    if (Att != null && !string.IsNullOrEmpty(Att.Value))
+                        DescText = Att.Value;
 
                     Att = Child.Attributes["DisplayFile"];
-                    if (Att != null && !string.IsNullOrEmpty(Att.Value.ToString()))
+                    if (Att != null && !string.IsNullOrEmpty(Att.Value))
                     {
-                        string FileName = server + auid + "/" + Att.Value.ToString();
+                        string FileName = server + auid + "/" + Att.Value;
 
                         try
                         {
