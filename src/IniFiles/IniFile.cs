@@ -106,7 +106,7 @@ namespace IniFiles
         // The returned count leaves out the final null, so this address marks the end of the last
         // entry. An empty or missing section returns 0 bytes, and the method then returns an empty
         // array.
-        long strmemaddress = stroffset + (long)bytesreturned;
+        long strmemaddress = stroffset + bytesreturned;
         // Any strings?
         while (stroffset < strmemaddress) {
           int size = returnedString.Length;

@@ -230,10 +230,10 @@ namespace JalveNor
                     }
                 }
             }
-            int temp = this.FindLatestVersion(config.Experimental, config.Private);
-            if (temp != -1) {
-                this.LatestVersionIndex = temp;
-                m_AvailVersion = Versions[temp].Release;
+            int latestIndex = this.FindLatestVersion(config.Experimental, config.Private);
+            if (latestIndex != -1) {
+                this.LatestVersionIndex = latestIndex;
+                m_AvailVersion = Versions[latestIndex].Release;
             }
             else {
                 this.LatestVersionIndex = -1;
